@@ -9,6 +9,18 @@ namespace IxvoTor
     {
         private INotificationManager notificationManager;
         private int notificationNumber = 0;
+
+        public MainPage()
+        {
+            InitializeComponent();
+            notificationManager = DependencyService.Get<INotificationManager>();
+            notificationManager.NotificationReceived += p;
+            wvWebSite.Navigating += WvWebSite_Navigating;
+            wvWebSite.Navigated += WvWebSite_Navigated;
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+            Connectivity_ConnectivityChanged(this, new ConnectivityChangedEventArgs(Connectivity.NetworkAccess, Connectivity.ConnectionProfiles));
+        }
+
         #region Navigating Event
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)

@@ -1,0 +1,7 @@
+namespace IxvoTor
+{
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}
