@@ -6,7 +6,6 @@ namespace IxvoTor.Droid {
     /// <summary>
     ///  Tous les IDs de ressource ont été regroupés ici.
     ///  </summary>
-    [System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
     public partial class Resource {
 
         /// <summary>
