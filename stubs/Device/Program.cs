@@ -13,6 +13,7 @@ while ((line = Console.ReadLine()) != null && line != "quit")
     var argument = words.Length > 1 ? words[1] : "";
     switch (words[0])
     {
+        case "": break;
         case "type": activity.Type(argument); break;
         case "press": activity.Press(argument); break;
         case "yes": activity.Answer(true); break;
