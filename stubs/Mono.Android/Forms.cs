@@ -136,11 +136,13 @@ namespace Xamarin.Forms.Platform.Android
     // The WebView on the screen: loads what the app sets or the user opens, prints the page, keeps the history.
     class WebViewRenderer
     {
+        // Where Android's WebView places HTML that has no base URL.
+        const string HtmlBaseUrl = "file:///android_asset/";
         static readonly HttpClient http = new HttpClient();
         readonly WebView webView;
         readonly Page page;
         readonly List<string> history = new List<string>();
-        string url = "file:///android_asset/";
+        string url = HtmlBaseUrl;
         WebViewSource loaded;
 
         IWebViewController Controller => webView;
@@ -173,7 +175,7 @@ namespace Xamarin.Forms.Platform.Android
                 Go(source.Url, WebNavigationEvent.NewPage);
             else if (webView.Source is HtmlWebViewSource html)
             {
-                url = "file:///android_asset/";
+                url = HtmlBaseUrl;
                 Print("html", html.Html, true);
             }
         }

@@ -15,7 +15,8 @@ app.MapPost("/AndroidService.asmx", async (HttpRequest request) =>
     var databases = JsonSerializer.Deserialize<Dictionary<string, JsonElement[]>>(File.ReadAllText("institutes.json"));
     if (!databases.TryGetValue(Field("strDb"), out var rows))
         return Results.StatusCode(500);
-    var result = JsonSerializer.Serialize(rows.Where(row => row.GetProperty("Code").GetString() == Field("strInput")));
+    var code = Field("strInput");
+    var result = JsonSerializer.Serialize(rows.Where(row => row.GetProperty("Code").GetString() == code));
     XNamespace soap = "http://www.w3.org/2003/05/soap-envelope", service = "http://ws.contoso.example/";
     var answer = new XElement(soap + "Envelope", new XElement(soap + "Body",
         new XElement(service + "getStudentDataResponse", new XElement(service + "getStudentDataResult", result))));
