@@ -14,6 +14,7 @@ public class AppTests
 {
     const string EmpApp = "https://localhost/EmpApp", EmpAppLogin = EmpApp + "/login";
     readonly StringWriter screen = new StringWriter();
+    readonly TextWriter console;
     FormsAppCompatActivity activity;
 
     public AppTests()
@@ -23,7 +24,13 @@ public class AppTests
             Directory.Delete(data, true);
         Environment.SetEnvironmentVariable("IXVOTOR_DATA", data);
         Connectivity.SetNetworkAccess(NetworkAccess.Internet);
-        Console.SetOut(TextWriter.Synchronized(screen));
+        Console.SetOut(console = TextWriter.Synchronized(screen));
+    }
+
+    // The synchronized writer locks itself while the app prints, from any thread.
+    string Screen
+    {
+        get { lock (console) return screen.ToString(); }
     }
 
     string Start(string savedUrl = null)
@@ -36,17 +43,17 @@ public class AppTests
     // What the screen prints while the user does this.
     string Do(Action action)
     {
-        int before = screen.ToString().Length;
+        int before = Screen.Length;
         action();
-        return screen.ToString().Substring(before);
+        return Screen.Substring(before);
     }
 
     string WaitFor(string text)
     {
-        for (int i = 0; i < 100 && !screen.ToString().Contains(text); i++)
+        for (int i = 0; i < 100 && !Screen.Contains(text); i++)
             Thread.Sleep(100);
-        Assert.Contains(text, screen.ToString());
-        return screen.ToString();
+        Assert.Contains(text, Screen);
+        return Screen;
     }
 
     [Fact]
