@@ -72,13 +72,13 @@ namespace IxvoTor
 
                     var soapUrl = new Uri("https://ws.contoso.example/AndroidService.asmx");
 
-                    var client = new System.Net.Http.HttpClient();
+                    using var client = new System.Net.Http.HttpClient();
                     client.DefaultRequestHeaders.Accept.Add(new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("text/xml"));
                     client.DefaultRequestHeaders.Add("SOAPAction", "http://ws.contoso.example/getStudentData");
 
 
                     string stringEnvelope = @"<soap12:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope""><soap12:Body><getStudentData xmlns = ""http://ws.contoso.example/"" ><strInput>" + System.Security.SecurityElement.Escape(strInput) + "</strInput><strDb>" + System.Security.SecurityElement.Escape(DBs) + "</strDb><intVersion>" + intVersion.ToString() + "</intVersion></getStudentData></soap12:Body></soap12:Envelope>";
-                    var responseGet = client.PostAsync(soapUrl, new System.Net.Http.StringContent(stringEnvelope, System.Text.Encoding.UTF8, "text/xml")).Result;
+                    using var responseGet = await client.PostAsync(soapUrl, new System.Net.Http.StringContent(stringEnvelope, System.Text.Encoding.UTF8, "text/xml"));
                     string responseGetStringAsync = await responseGet.Content.ReadAsStringAsync();
 
                     if (responseGet.IsSuccessStatusCode)

@@ -85,7 +85,7 @@ public class AppTests
     {
         Start();
         activity.Type(" DEMO1 ");
-        var shown = Do(() => activity.Press("Next"));
+        var shown = Do(() => { activity.Press("Next"); WaitFor("webview: " + EmpAppLogin); });
         Assert.Contains("page: MainPage", shown);
         Assert.Contains("webview: " + EmpAppLogin, shown);
         Assert.Equal(EmpApp, Preferences.Get("strURL", ""));
@@ -105,7 +105,7 @@ public class AppTests
         if (offline)
             Connectivity.SetNetworkAccess(NetworkAccess.None);
         activity.Type(code);
-        var shown = Do(() => activity.Press("Next"));
+        var shown = Do(() => { activity.Press("Next"); WaitFor("alert: "); });
         Assert.Equal("alert: CONTOSO INFO: " + alert + "\n", shown.Replace("\r", ""));
     }
 
