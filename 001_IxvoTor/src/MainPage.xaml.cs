@@ -52,8 +52,8 @@ namespace IxvoTor
             {
                 if (wvWebSite.CanGoBack)
                 {
-                    var source = (UrlWebViewSource)wvWebSite.Source;
-                    if (source.Url.ToLower().EndsWith("empapp") || source.Url.ToLower().EndsWith("empapp/login") || source.Url.ToLower().EndsWith("empapp/menu") || source.Url.ToLower().Contains("empapp/home.aspx") || source.Url.ToLower().Contains("empapplogin.aspx"))
+                    var source = wvWebSite.Source as UrlWebViewSource;
+                    if (source == null || source.Url.ToLower().EndsWith("empapp") || source.Url.ToLower().EndsWith("empapp/login") || source.Url.ToLower().EndsWith("empapp/menu") || source.Url.ToLower().Contains("empapp/home.aspx") || source.Url.ToLower().Contains("empapplogin.aspx"))
                     { 
                     Device.BeginInvokeOnMainThread(async () =>
                     {
