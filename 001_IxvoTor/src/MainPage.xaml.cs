@@ -232,7 +232,8 @@ namespace IxvoTor
             catch (Exception ex)
             {                
                 loading.IsVisible = false;
-                await DisplayAlert("CONTOSOINFO", ex.Message, "OK");
+                if (!(ex is System.Net.WebException))
+                    await DisplayAlert("CONTOSOINFO", ex.Message, "OK");
             }
         }
         private async void pDownloadHomeWork(string url)
