@@ -117,6 +117,8 @@ namespace IxvoTor
                     ConnectionClass.strSchoolName = "";
                     ConnectionClass.strWebURL = "";
                     ConnectionClass.strUserType = "";
+                    notificationManager.NotificationReceived -= p;
+                    Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
 
                     loading.IsVisible = false;
                     Application.Current.MainPage = new WelcomePage();

@@ -48,12 +48,13 @@ public class AppTests
         return Screen.Substring(before);
     }
 
-    string WaitFor(string text)
+    // What the screen has printed since `from`, once it holds the text.
+    string WaitFor(string text, int from = 0)
     {
-        for (int i = 0; i < 100 && !Screen.Contains(text); i++)
+        for (int i = 0; i < 100 && !Screen.Substring(from).Contains(text); i++)
             Thread.Sleep(100);
-        Assert.Contains(text, Screen);
-        return Screen;
+        Assert.Contains(text, Screen.Substring(from));
+        return Screen.Substring(from);
     }
 
     [Fact]
@@ -78,6 +79,13 @@ public class AppTests
         Start(EmpApp);
         var shown = Do(() => activity.SendIntent(new Intent().PutExtra("title", "Fees").PutExtra("message", "Due on Friday")));
         Assert.Contains("notification: Fees: Due on Friday", shown);
+        // After a change of institute, the MainPage left behind posts nothing more.
+        activity.Open("welcomeactivity.aspx");
+        activity.Type("DEMO1");
+        int before = Screen.Length;
+        activity.Press("Next");
+        WaitFor("webview: " + EmpAppLogin, before);
+        Assert.Equal(shown, Do(() => activity.SendIntent(new Intent().PutExtra("title", "Fees").PutExtra("message", "Due on Friday"))));
     }
 
     [Fact]
