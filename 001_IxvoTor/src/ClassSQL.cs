@@ -88,13 +88,10 @@ namespace IxvoTor
                         doc.LoadXml(responseGetStringAsync);
                         string result = doc.GetElementsByTagName("getStudentDataResult")[0].InnerText;
                       
-                        client.Dispose();
-
                         return result;
                     }
                     else
                     {
-                        client.Dispose();
                         return "-2";
                     }
                 }
