@@ -40,21 +40,25 @@ public class AppTests
         return Do(() => activity = FormsAppCompatActivity.Start());
     }
 
-    // What the screen prints while the user does this.
-    string Do(Action action)
+    // What the screen prints while the user does this, and after it until it prints `until`.
+    string Do(Action action, string until = null)
     {
         int before = Screen.Length;
         action();
-        return Screen.Substring(before);
+        return until == null ? Screen.Substring(before) : WaitFor(until, before);
     }
 
     // What the screen has printed since `from`, once it holds the text.
     string WaitFor(string text, int from = 0)
     {
-        for (int i = 0; i < 100 && !Screen.Substring(from).Contains(text); i++)
+        string shown = Screen.Substring(from);
+        for (int i = 0; i < 100 && !shown.Contains(text); i++)
+        {
             Thread.Sleep(100);
-        Assert.Contains(text, Screen.Substring(from));
-        return Screen.Substring(from);
+            shown = Screen.Substring(from);
+        }
+        Assert.Contains(text, shown);
+        return shown;
     }
 
     [Fact]
@@ -82,9 +86,7 @@ public class AppTests
         // After a change of institute, the MainPage left behind posts nothing more.
         activity.Open("welcomeactivity.aspx");
         activity.Type("DEMO1");
-        int before = Screen.Length;
-        activity.Press("Next");
-        WaitFor("webview: " + EmpAppLogin, before);
+        Do(() => activity.Press("Next"), "webview: " + EmpAppLogin);
         Assert.Equal(shown, Do(() => activity.SendIntent(new Intent().PutExtra("title", "Fees").PutExtra("message", "Due on Friday"))));
     }
 
@@ -93,7 +95,7 @@ public class AppTests
     {
         Start();
         activity.Type(" DEMO1 ");
-        var shown = Do(() => { activity.Press("Next"); WaitFor("webview: " + EmpAppLogin); });
+        var shown = Do(() => activity.Press("Next"), "webview: " + EmpAppLogin);
         Assert.Contains("page: MainPage", shown);
         Assert.Contains("webview: " + EmpAppLogin, shown);
         Assert.Equal(EmpApp, Preferences.Get("strURL", ""));
@@ -113,7 +115,7 @@ public class AppTests
         if (offline)
             Connectivity.SetNetworkAccess(NetworkAccess.None);
         activity.Type(code);
-        var shown = Do(() => { activity.Press("Next"); WaitFor("alert: "); });
+        var shown = Do(() => activity.Press("Next"), "alert: ");
         Assert.Equal("alert: CONTOSO INFO: " + alert + "\n", shown.Replace("\r", ""));
     }
 
