@@ -14,7 +14,7 @@ namespace IxvoTor
         {
             InitializeComponent();
             notificationManager = DependencyService.Get<INotificationManager>();
-            notificationManager.NotificationReceived += p;
+            notificationManager.NotificationReceived += NotificationManager_NotificationReceived;
             wvWebSite.Navigating += WvWebSite_Navigating;
             wvWebSite.Navigated += WvWebSite_Navigated;
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
@@ -117,7 +117,7 @@ namespace IxvoTor
                     ConnectionClass.strSchoolName = "";
                     ConnectionClass.strWebURL = "";
                     ConnectionClass.strUserType = "";
-                    notificationManager.NotificationReceived -= p;
+                    notificationManager.NotificationReceived -= NotificationManager_NotificationReceived;
                     Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
 
                     loading.IsVisible = false;
@@ -401,7 +401,7 @@ namespace IxvoTor
         }
         #endregion
 
-        private void p(object sender, System.EventArgs eventArgs)
+        private void NotificationManager_NotificationReceived(object sender, System.EventArgs eventArgs)
         {
             var eventData = (NotificationEventArgs)eventArgs;
             ShowNotification(eventData.Title, eventData.Message);
