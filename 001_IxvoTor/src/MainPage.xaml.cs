@@ -131,12 +131,12 @@ namespace IxvoTor
                 }
                 else if (e.Url.ToLower().Contains("parentappreportcalling.aspx") || e.Url.ToLower().Contains("pafeereceipt.aspx") || e.Url.ToLower().Contains("pafeerequisitionslip.aspx"))
                 {
-                    pDwonLoadReport(e.Url);
+                    pDownloadReport(e.Url);
                     e.Cancel = true;
                 }
                 else if (e.Url.ToLower().Contains("spreportcalling.aspx") || e.Url.ToLower().Contains("spfeereceipt.aspx"))
                 {
-                    pDwonLoadReport(e.Url);
+                    pDownloadReport(e.Url);
                     e.Cancel = true;
                 }
                 else if (e.Url.StartsWith("tel:"))
@@ -200,7 +200,7 @@ namespace IxvoTor
             msg.ScheduleNotification(title, message);
         }
 
-        private async void pDwonLoadReport(string url)
+        private async void pDownloadReport(string url)
         {
             string localFilename;
             
