@@ -7,8 +7,7 @@ namespace IxvoTor
     {
         public static bool IsInternet()
         {
-             var cCheckNet = Xamarin.Essentials.Connectivity.NetworkAccess;
-            if (cCheckNet == Xamarin.Essentials.NetworkAccess.Internet)
+            if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
             {
                 string url = ConnectionClass.strURL;
                 if (url == "")
@@ -86,9 +85,7 @@ namespace IxvoTor
                         var doc = new System.Xml.XmlDocument();
                         doc.XmlResolver = null;
                         doc.LoadXml(responseGetStringAsync);
-                        string result = doc.GetElementsByTagName("getStudentDataResult")[0].InnerText;
-                      
-                        return result;
+                        return doc.GetElementsByTagName("getStudentDataResult")[0].InnerText;
                     }
                     else
                     {

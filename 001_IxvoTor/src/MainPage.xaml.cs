@@ -196,8 +196,7 @@ namespace IxvoTor
 
         void ShowNotification(string title, string message)
         {
-            var msg = DependencyService.Get<INotificationManager>();
-            msg.ScheduleNotification(title, message);
+            DependencyService.Get<INotificationManager>().ScheduleNotification(title, message);
         }
 
         private async void pDownloadReport(string url)
@@ -216,12 +215,10 @@ namespace IxvoTor
                 {
                     if (e.Error == null)
                     {
-                        var bytes = (byte[])e.Result;
-                        string stringData = Encoding.UTF8.GetString(bytes);
                         string path = System.IO.Path.Combine(
                                     Xamarin.Essentials.FileSystem.CacheDirectory, localFilename);
                         loading.IsVisible = false;
-                        System.IO.File.WriteAllBytes(path, bytes);
+                        System.IO.File.WriteAllBytes(path, e.Result);
                         Xamarin.Essentials.Launcher.OpenAsync(new Xamarin.Essentials.OpenFileRequest { File = new Xamarin.Essentials.ReadOnlyFile(path) });
                     }
                     else
@@ -253,10 +250,9 @@ namespace IxvoTor
                 {
                     if (e.Error == null)
                     {
-                        var bytes = (byte[])e.Result;
                         string path = System.IO.Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, localFilename);
                     
-                        System.IO.File.WriteAllBytes(path, bytes);
+                        System.IO.File.WriteAllBytes(path, e.Result);
                         loading.IsVisible = false;
                         Xamarin.Essentials.Launcher.OpenAsync(new Xamarin.Essentials.OpenFileRequest { File = new Xamarin.Essentials.ReadOnlyFile(path) });
                     }
