@@ -77,14 +77,14 @@ namespace IxvoTor
 
 
                     string stringEnvelope = @"<soap12:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap12=""http://www.w3.org/2003/05/soap-envelope""><soap12:Body><getStudentData xmlns = ""http://ws.contoso.example/"" ><strInput>" + System.Security.SecurityElement.Escape(strInput) + "</strInput><strDb>" + System.Security.SecurityElement.Escape(DBs) + "</strDb><intVersion>" + intVersion.ToString() + "</intVersion></getStudentData></soap12:Body></soap12:Envelope>";
-                    using var responseGet = await client.PostAsync(soapUrl, new System.Net.Http.StringContent(stringEnvelope, System.Text.Encoding.UTF8, "text/xml"));
-                    string responseGetStringAsync = await responseGet.Content.ReadAsStringAsync();
+                    using var response = await client.PostAsync(soapUrl, new System.Net.Http.StringContent(stringEnvelope, System.Text.Encoding.UTF8, "text/xml"));
+                    string responseBody = await response.Content.ReadAsStringAsync();
 
-                    if (responseGet.IsSuccessStatusCode)
+                    if (response.IsSuccessStatusCode)
                     {
                         var doc = new System.Xml.XmlDocument();
                         doc.XmlResolver = null;
-                        doc.LoadXml(responseGetStringAsync);
+                        doc.LoadXml(responseBody);
                         return doc.GetElementsByTagName("getStudentDataResult")[0].InnerText;
                     }
                     else
