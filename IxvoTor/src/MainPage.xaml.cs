@@ -1,5 +1,4 @@
 using System;
-using System.Text;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
